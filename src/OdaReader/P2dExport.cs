@@ -1,0 +1,401 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using Teigha.TD;
+using Teigha.Core;
+
+namespace OdaReader
+{
+    /// <summary>
+    /// Collects drawing data into Packet2d messages and writes them as protobuf files under the
+    /// "packet" folder of the work path.
+    /// </summary>
+    class P2dExport : IP2dExport
+    {
+        private int m_indentLevel;
+        private string m_rootPath;
+        private string m_packerPath;
+        private uint m_packerIndex;
+        private Packet2d m_packer;
+        P2dExportObject curObejct;
+        public P2dExport(string workPath)
+        {
+            m_rootPath = workPath;
+            if (!Directory.Exists(m_rootPath)) Directory.CreateDirectory(m_rootPath);
+
+            // The path is joined without a separator, so workPath must end with one: "C:\work\"
+            // gives "C:\work\packet".
+            m_packerPath = workPath + "packet";
+            // Removes the whole packet folder from any earlier run so that its numbered files
+            // cannot mix with the new ones.
+            if (Directory.Exists(m_packerPath)) Directory.Delete(m_packerPath, true);
+
+            Directory.CreateDirectory(m_packerPath);
+            m_packerIndex = 1;
+
+            m_indentLevel = 0;
+        }
+
+        /// <summary>
+        /// Writes every layer of the drawing to geometry.p2d, which is kept apart from the numbered
+        /// geometry packets.
+        /// </summary>
+        public void ExportLayer(OdDbDatabase pDb)
+        {
+            Packet2d packer2 = new Packet2d();
+
+            OdDbLayerTable pLayerTable = pDb.getLayerTableId().openObject() as OdDbLayerTable;
+            // Create new layer table Iterator
+            OdDbSymbolTableIterator pIter = ((OdDbSymbolTable)pLayerTable).newIterator();
+            // Start the creation of the new layerTable iterator and iterate over all layers
+            // inside the layer table
+            pIter.start();
+            while (!pIter.done())
+            {
+                OdDbLayerTableRecord pLayerTableRecord = (OdDbLayerTableRecord)pIter.getRecordId().safeOpenObject();
+                OdDbLayerTableRecord pCurrentLayer = (OdDbLayerTableRecord)pLayerTableRecord;
+                var layerItem = new Layer()
+                {
+                    Id = pLayerTableRecord.objectId().getHandle().ascii(),
+                    Color = pCurrentLayer.color().color(),
+                    ColorIndex = pCurrentLayer.color().colorIndex(),
+                    Name = pCurrentLayer.getName(),
+                };
+                packer2.Layers.Add(layerItem);
+
+                pIter.step();
+            }
+
+            // The layer file carries index 0 and the packet count. This class sets m_packerIndex
+            // to 1 and never changes it, so the count is 1.
+            packer2.Index = 0;
+            packer2.Count = m_packerIndex;
+
+            string filePath = m_packerPath + "\\geometry.p2d";
+
+            // File.OpenWrite does not truncate, so a longer old file would leave stale bytes after
+            // the new message.
+            if (File.Exists(filePath))
+            {
+                File.Delete(filePath);
+            }
+
+            var OutFs = File.OpenWrite(filePath);
+            var output = new Google.Protobuf.CodedOutputStream(OutFs);
+            packer2.WriteTo(output);
+            output.Flush();
+            OutFs.Flush();
+            OutFs.Close();
+        }
+
+        public void StartExportLine(string id)
+        {
+            curObejct = new P2dExportObject();
+            curObejct.Id = id;
+            curObejct.Type = P2dExportType.Line;
+        }
+
+        public void EndExportLine()
+        {
+            if (curObejct == null) return;
+            if (m_packer == null) m_packer = new Packet2d();
+
+            var line = curObejct.ToLine();
+
+            m_packer.Lines.Add(line);
+            // A curve that received vertex data is stored a second time as a mesh.
+            if(curObejct.Vertexs.Count > 0)
+            {
+                m_packer.Meshs.Add(curObejct.ToMesh());
+            }
+            curObejct.Dispose();
+        }
+
+        public void StartExportMesh(string id)
+        {
+            curObejct = new P2dExportObject();
+            curObejct.Id = id;
+            curObejct.Type = P2dExportType.Mesh;
+        }
+
+        public void EndExportMesh()
+        {
+            if (curObejct == null) return;
+            if (m_packer == null) m_packer = new Packet2d();
+
+            var mesh = curObejct.ToMesh();
+            m_packer.Meshs.Add(mesh);
+            curObejct.Dispose();
+        }
+
+        private void EndBlockRederecne()
+        {
+            curObejct.Dispose();
+        }
+
+        private void StartExportBlock(string sHandle)
+        {
+            curObejct = new P2dExportObject();
+            curObejct.Id = sHandle;
+            curObejct.Type = P2dExportType.Block;
+        }
+
+        private void StartExportBlockRederecne(string sHandle)
+        {
+            curObejct = new P2dExportObject();
+            curObejct.Id = sHandle;
+            curObejct.Type = P2dExportType.BlockReference;
+        }
+
+        public void EndExportBlock()
+        {
+            if (curObejct == null)
+            {
+                return;
+            }
+
+            // A block is only stored once a line or mesh has created the packet; before that, it
+            // is dropped.
+            if (m_packer == null)
+            {
+                return;
+            }
+
+            var block = curObejct.ToBlock();
+
+            m_packer.BlockTable.Add(block);
+            curObejct.Dispose();
+            // Clearing the current object makes the Export* setters ignore later calls, and
+            // GetExportType returns None until the next Start call.
+            curObejct = null;
+        }
+
+        public void EndExport()
+        {
+            if (m_packer == null) return;
+
+            // The packet index also picks the file name, so packet 1 goes to geometry_1.p2d.
+            m_packer.Index = m_packerIndex;
+            writeToFile(m_packer, string.Format("{0}\\geometry_{1}.p2d", m_packerPath, m_packerIndex));
+        }
+
+        public void PushIndent()
+        {
+            m_indentLevel = m_indentLevel + 2;
+        }
+
+        public void PopIndent()
+        {
+            m_indentLevel = m_indentLevel - 2;
+        }
+
+        public int CurrIndent()
+        {
+            return m_indentLevel;
+        }
+
+        private void writeToFile(Packet2d packet, string path)
+        {
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
+
+            var OutFs = File.Create(path);
+            var output = new Google.Protobuf.CodedOutputStream(OutFs);
+
+            packet.WriteTo(output);
+            output.Flush();
+            OutFs.Flush();
+
+            OutFs.Close();
+        }
+
+        public void ExportColor(uint color)
+        {
+            // Attribute calls that arrive with no object started are ignored.
+            if (curObejct == null) return;
+            curObejct.Color = color;
+        }
+
+        public void ExportColorIndex(uint colorIndex)
+        {
+            if (curObejct == null) return;
+            curObejct.ColorIndex = colorIndex;
+        }
+
+        public void ExportBlockId(string blockId)
+        {
+            if (curObejct == null) return;
+            curObejct.BlockId = blockId;
+        }
+
+        public void ExportPoint(params OdGePoint3d[] points)
+        {
+            if (curObejct == null) return;
+
+            foreach (var d in points)
+            {
+                curObejct.Points.Add(d);
+            }
+        }
+
+        public void ExportLayerId(string layerId)
+        {
+            if (curObejct == null) return;
+            curObejct.LayerId = layerId;
+        }
+
+        public void ExportVertexs(OdGePoint3d[] points)
+        {
+            if (curObejct == null) return;
+
+            foreach (var p in points)
+            {
+                // Points are stored flat as x, y, z triples, so two points add six doubles.
+                curObejct.Vertexs.AddRange(new double[3] { p.x, p.y, p.z });
+            }
+        }
+
+        public void ExportIndexes(OdGePoint3d[] points)
+        {
+            if (curObejct == null) return;
+
+            foreach (var p in points)
+            {
+                curObejct.Vertexs.AddRange(new double[3] { p.x, p.y, p.z });
+            }
+        }
+
+        public void ExportIndexes(params int[] faces)
+        {
+            if (curObejct == null) return;
+
+            curObejct.Indexes.AddRange(faces);
+        }
+
+        public P2dExportType GetExportType()
+        {
+            if (curObejct == null) return P2dExportType.None;
+            return curObejct.Type;
+        }
+
+        public void StartExportOther(string sHandle)
+        {
+            curObejct = new P2dExportObject();
+            curObejct.Id = sHandle;
+            curObejct.Type = P2dExportType.None;
+        }
+
+        public void EndExportOther(string sHandle)
+        {
+           
+            if (curObejct == null) return;
+            curObejct.Dispose();
+        }
+
+        /// <summary>
+        /// 处理一个图元之前。
+        /// </summary>
+        public bool StartDraw(OdGiDrawable drawable)
+        {
+            OdDbObject odDbObject = drawable as OdDbObject;
+
+            string sTypeName = drawable.isA().name();
+
+            bool bDbObject = false;
+
+            if (odDbObject != null)
+                bDbObject = odDbObject.isDBRO();
+
+            // Objects that are not stored in the database have no handle and share this fixed id.
+            string sHandle = bDbObject ? odDbObject.objectId().getHandle().ToString() : "non-DbResident";
+
+            bool bReturnFalse = false;
+
+            // Each branch starts an export object whose type matches the End call that EndDraw
+            // picks for the same drawable.
+            if (odDbObject is OdDbCurve)
+            {
+                OdDbCurve odDbCurve = odDbObject as OdDbCurve;
+
+                StartExportLine(sHandle);
+
+                ExportBlockId(odDbCurve.blockId().getHandle().ToString());
+                ExportLayerId(odDbCurve.layerId().getHandle().ToString());
+            }
+            else if(odDbObject is OdDbMText)
+            {
+                OdDbMText mtext = odDbObject as OdDbMText;
+
+                StartExportMesh(sHandle);
+
+                ExportBlockId(mtext.blockId().getHandle().ToString());
+                ExportLayerId(mtext.layerId().getHandle().ToString());
+            }
+
+            else if(odDbObject is OdDbText)
+            {
+                OdDbText text = odDbObject as OdDbText;
+
+                StartExportMesh(sHandle);
+
+                ExportBlockId(text.blockId().getHandle().ToString());
+                ExportLayerId(text.layerId().getHandle().ToString());
+            }
+
+            else if (odDbObject is OdDbBlockReference)
+            {
+                OdDbBlockReference odDbBlockRef = odDbObject as OdDbBlockReference;
+
+                StartExportBlockRederecne(sHandle);
+            }
+            else if (odDbObject is OdDbBlockTableRecord)
+            {
+                OdDbBlockTableRecord blockTableRecord = odDbObject as OdDbBlockTableRecord;
+
+                StartExportBlock(sHandle);
+            }
+            else if (!(odDbObject is OdDbDimension))
+            {
+                bReturnFalse = true;
+            }
+
+            return !bReturnFalse;
+        }
+
+        public void EndDraw(OdGiDrawable drawable)
+        {
+            // Dimensions and other types that StartDraw did not start close nothing here, but
+            // every call still pops the indent.
+            if (drawable is OdDbCurve)
+            {
+                EndExportLine();
+            }
+            else if (drawable is OdDbText || drawable is OdDbMText)
+            {
+                EndExportMesh();
+            }
+            else if (drawable is OdDbBlockTableRecord)
+            {
+                EndExportBlock();
+            }
+            else if (drawable is OdDbBlockReference)
+            {
+                EndBlockRederecne();
+            }
+
+            PopIndent();
+        }
+
+    }
+
+    class OdExHostAppServices : ExHostAppServices
+    {
+        public OdExHostAppServices()
+            : base()
+        {
+
+        }
+    }
+}
