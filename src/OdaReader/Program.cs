@@ -9,8 +9,9 @@ namespace OdaReader
         {
             Reader r = new Reader();
             r.InitOda();
-            r.Read("..\\..\\..\\dwg\\bz.dwg");
-            r.Export("C:\\dev\\git\\IBPEngine\\examples\\model\\p2d\\");
+            // The drawing and the work path, when given, come from the arguments.
+            r.Read(arvg.Length > 0 ? arvg[0] : "..\\..\\..\\dwg\\bz.dwg");
+            r.Export(arvg.Length > 1 ? arvg[1] : "C:\\dev\\git\\IBPEngine\\examples\\model\\p2d\\");
             r.UnInitOda();
         }
 
