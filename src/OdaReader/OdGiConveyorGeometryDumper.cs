@@ -121,10 +121,7 @@ namespace OdaReader
         {
             // The face list is exported before the base call, so it comes ahead of anything the
             // base simplifier emits for this shell.
-            for (int i = 0; i < shell.Faces.Length; i++)
-            {
-                m_pDumper.ExportIndexes(shell.Faces);
-            }
+            m_pDumper.ExportIndexes(shell.Faces);
 
             base.shellProc(shell);
         }

@@ -23,9 +23,7 @@ namespace OdaReader
             m_rootPath = workPath;
             if (!Directory.Exists(m_rootPath)) Directory.CreateDirectory(m_rootPath);
 
-            // The path is joined without a separator, so workPath must end with one: "C:\work\"
-            // gives "C:\work\packet".
-            m_packerPath = workPath + "packet";
+            m_packerPath = Path.Combine(workPath, "packet");
             // Removes the whole packet folder from any earlier run so that its numbered files
             // cannot mix with the new ones.
             if (Directory.Exists(m_packerPath)) Directory.Delete(m_packerPath, true);
@@ -71,7 +69,7 @@ namespace OdaReader
             packer2.Index = 0;
             packer2.Count = m_packerIndex;
 
-            string filePath = m_packerPath + "\\geometry.p2d";
+            string filePath = Path.Combine(m_packerPath, "geometry.p2d");
 
             // File.OpenWrite does not truncate, so a longer old file would leave stale bytes after
             // the new message.
@@ -130,6 +128,7 @@ namespace OdaReader
 
         private void EndBlockRederecne()
         {
+            if (curObejct == null) return;
             curObejct.Dispose();
         }
 
@@ -176,7 +175,7 @@ namespace OdaReader
 
             // The packet index also picks the file name, so packet 1 goes to geometry_1.p2d.
             m_packer.Index = m_packerIndex;
-            writeToFile(m_packer, string.Format("{0}\\geometry_{1}.p2d", m_packerPath, m_packerIndex));
+            writeToFile(m_packer, Path.Combine(m_packerPath, string.Format("geometry_{0}.p2d", m_packerIndex)));
         }
 
         public void PushIndent()
