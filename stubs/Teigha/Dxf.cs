@@ -69,14 +69,22 @@ namespace Teigha.TD
                 .Select(g => ulong.Parse(g.Value, NumberStyles.HexNumber)).DefaultIfEmpty(0UL).Max();
             OdDbDatabase db = new OdDbDatabase(handseed);
 
+            // block is the record that takes the entities that follow: the model space in ENTITIES,
+            // the current block between BLOCK and ENDBLK.
             string section = null;
             OdDbBlockTableRecord block = null;
             foreach (Record r in records)
             {
                 if (r.Type == "SECTION")
+                {
                     section = r.text(2, null);
+                    block = section == "ENTITIES" ? db.getModelSpaceId().openObject() as OdDbBlockTableRecord : null;
+                }
                 else if (r.Type == "ENDSEC")
+                {
                     section = null;
+                    block = null;
+                }
                 else if (section == "TABLES" && r.Type == "LAYER")
                 {
                     OdDbLayerTableRecord layer = db.getLayer(r.text(2, "0"));
@@ -90,8 +98,8 @@ namespace Teigha.TD
                 }
                 else if (section == "BLOCKS" && r.Type == "ENDBLK")
                     block = null;
-                else if (section == "ENTITIES" || (section == "BLOCKS" && block != null))
-                    addEntity(db, section == "ENTITIES" ? db.getModelSpaceId().openObject() as OdDbBlockTableRecord : block, r);
+                else if (block != null)
+                    addEntity(db, block, r);
             }
             return db;
         }
