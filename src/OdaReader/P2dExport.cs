@@ -18,6 +18,9 @@ namespace OdaReader
         private uint m_packerIndex;
         private Packet2d m_packer;
         P2dExportObject curObejct;
+        // The objects of the drawables that enclose the current one, so that each is current again
+        // once its nested drawables end.
+        private Stack<P2dExportObject> m_outerObjects = new Stack<P2dExportObject>();
         public P2dExport(string workPath)
         {
             m_rootPath = workPath;
@@ -165,7 +168,8 @@ namespace OdaReader
             m_packer.BlockTable.Add(block);
             curObejct.Dispose();
             // Clearing the current object makes the Export* setters ignore later calls, and
-            // GetExportType returns None until the next Start call.
+            // GetExportType returns None until the next Start call or until EndDraw makes the
+            // enclosing drawable's object current again.
             curObejct = null;
         }
 
@@ -310,6 +314,8 @@ namespace OdaReader
             // Objects that are not stored in the database have no handle and share this fixed id.
             string sHandle = bDbObject ? odDbObject.objectId().getHandle().ToString() : "non-DbResident";
 
+            m_outerObjects.Push(curObejct);
+
             bool bReturnFalse = false;
 
             // Each branch starts an export object whose type matches the End call that EndDraw
@@ -384,6 +390,7 @@ namespace OdaReader
                 EndBlockRederecne();
             }
 
+            curObejct = m_outerObjects.Pop();
             PopIndent();
         }
 

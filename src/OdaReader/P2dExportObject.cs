@@ -51,13 +51,9 @@ namespace OdaReader
             return mesh;
         }
 
-        /// <summary>
-        /// When a block ends, the current object is usually the block's last entity, which names
-        /// the block in BlockId.
-        /// </summary>
         public Block ToBlock()
         {
-            return new Block() { Id = Type == P2dExportType.Block ? Id : BlockId };
+            return new Block() { Id = Id };
         }
 
         /// <summary>

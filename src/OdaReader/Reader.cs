@@ -45,6 +45,10 @@ namespace OdaReader
 
         public void UnInitOda()
         {
+            // Stops the transaction InitOda opened, so that what it holds is freed before the SDK
+            // shuts down; it is null when InitOda never ran.
+            if (mStartTrans != null)
+                mMan.StopTransaction(mStartTrans);
             // Call odgiUninitialize and odgsUninitialize
             Globals.odgiUninitialize();
             // Shuts down in the reverse order of InitOda.
@@ -76,10 +80,9 @@ namespace OdaReader
             // mMan is only set by InitOda, so it is fetched here if still missing.
             if (mMan == null)
                 mMan = MemoryManager.GetMemoryManager();
+            MemoryTransaction trans = mMan.StartTransaction();
             try
             {
-                MemoryTransaction trans = mMan.StartTransaction();
-
                 // Enable create sub-entity objects for data depended graphic.
                 m_pDb.enableGraphicsFlush(true);
 
@@ -117,6 +120,7 @@ namespace OdaReader
                 export.ExportLayer(m_pDb);
                 // end transaction for DB-resident objects
                 mMan.StopTransaction(trans);
+                trans = null;
                 // Called after the layers are exported and the local transaction is stopped.
                 export.EndExport();
 
@@ -127,9 +131,9 @@ namespace OdaReader
             }
             finally
             {
-                // Stops the transaction InitOda opened; it is null when InitOda never ran.
-                if (mStartTrans != null)
-                    mMan.StopTransaction(mStartTrans);
+                // Stops the local transaction when an exception skipped its stop above.
+                if (trans != null)
+                    mMan.StopTransaction(trans);
             }
         }
 

@@ -116,7 +116,7 @@ namespace OdaReader.Tests
             Assert.Equal("20", lines["21"].BlockId);
             Assert.Equal("20", lines["22"].BlockId);
             Assert.Equal("30", lines["31"].BlockId);
-            // The model space ends last, named by its last entity.
+            // The model space ends last, after the INSERT and DIMENSION that end its entities.
             Assert.Equal(new[] { "20", "30", lines["40"].BlockId }, packet.BlockTable.Select(b => b.Id));
         }
 
