@@ -131,7 +131,6 @@ namespace OdaReader
 
         private void EndBlockRederecne()
         {
-            if (curObejct == null) return;
             curObejct.Dispose();
         }
 
