@@ -17,7 +17,7 @@ namespace OdaReader
         private string m_packerPath;
         private uint m_packerIndex;
         private Packet2d m_packer;
-        P2dExportObject curObejct;
+        P2dExportObject m_curObject;
         // The objects of the drawables that enclose the current one, so that each is current again
         // once its nested drawables end.
         private Stack<P2dExportObject> m_outerObjects = new Stack<P2dExportObject>();
@@ -91,66 +91,66 @@ namespace OdaReader
 
         public void StartExportLine(string id)
         {
-            curObejct = new P2dExportObject();
-            curObejct.Id = id;
-            curObejct.Type = P2dExportType.Line;
+            m_curObject = new P2dExportObject();
+            m_curObject.Id = id;
+            m_curObject.Type = P2dExportType.Line;
         }
 
         public void EndExportLine()
         {
-            if (curObejct == null) return;
+            if (m_curObject == null) return;
             if (m_packer == null) m_packer = new Packet2d();
 
-            var line = curObejct.ToLine();
+            var line = m_curObject.ToLine();
 
             m_packer.Lines.Add(line);
             // A curve that received vertex data is stored a second time as a mesh.
-            if(curObejct.Vertexs.Count > 0)
+            if(m_curObject.Vertexs.Count > 0)
             {
-                m_packer.Meshs.Add(curObejct.ToMesh());
+                m_packer.Meshs.Add(m_curObject.ToMesh());
             }
-            curObejct.Dispose();
+            m_curObject.Dispose();
         }
 
         public void StartExportMesh(string id)
         {
-            curObejct = new P2dExportObject();
-            curObejct.Id = id;
-            curObejct.Type = P2dExportType.Mesh;
+            m_curObject = new P2dExportObject();
+            m_curObject.Id = id;
+            m_curObject.Type = P2dExportType.Mesh;
         }
 
         public void EndExportMesh()
         {
-            if (curObejct == null) return;
+            if (m_curObject == null) return;
             if (m_packer == null) m_packer = new Packet2d();
 
-            var mesh = curObejct.ToMesh();
+            var mesh = m_curObject.ToMesh();
             m_packer.Meshs.Add(mesh);
-            curObejct.Dispose();
+            m_curObject.Dispose();
         }
 
         private void EndBlockRederecne()
         {
-            curObejct.Dispose();
+            m_curObject.Dispose();
         }
 
         private void StartExportBlock(string sHandle)
         {
-            curObejct = new P2dExportObject();
-            curObejct.Id = sHandle;
-            curObejct.Type = P2dExportType.Block;
+            m_curObject = new P2dExportObject();
+            m_curObject.Id = sHandle;
+            m_curObject.Type = P2dExportType.Block;
         }
 
         private void StartExportBlockRederecne(string sHandle)
         {
-            curObejct = new P2dExportObject();
-            curObejct.Id = sHandle;
-            curObejct.Type = P2dExportType.BlockReference;
+            m_curObject = new P2dExportObject();
+            m_curObject.Id = sHandle;
+            m_curObject.Type = P2dExportType.BlockReference;
         }
 
         public void EndExportBlock()
         {
-            if (curObejct == null)
+            if (m_curObject == null)
             {
                 return;
             }
@@ -162,14 +162,14 @@ namespace OdaReader
                 return;
             }
 
-            var block = curObejct.ToBlock();
+            var block = m_curObject.ToBlock();
 
             m_packer.BlockTable.Add(block);
-            curObejct.Dispose();
+            m_curObject.Dispose();
             // Clearing the current object makes the Export* setters ignore later calls, and
             // GetExportType returns None until the next Start call or until EndDraw makes the
             // enclosing drawable's object current again.
-            curObejct = null;
+            m_curObject = null;
         }
 
         public void EndExport()
@@ -216,84 +216,84 @@ namespace OdaReader
         public void ExportColor(uint color)
         {
             // Attribute calls that arrive with no object started are ignored.
-            if (curObejct == null) return;
-            curObejct.Color = color;
+            if (m_curObject == null) return;
+            m_curObject.Color = color;
         }
 
         public void ExportColorIndex(uint colorIndex)
         {
-            if (curObejct == null) return;
-            curObejct.ColorIndex = colorIndex;
+            if (m_curObject == null) return;
+            m_curObject.ColorIndex = colorIndex;
         }
 
         public void ExportBlockId(string blockId)
         {
-            if (curObejct == null) return;
-            curObejct.BlockId = blockId;
+            if (m_curObject == null) return;
+            m_curObject.BlockId = blockId;
         }
 
         public void ExportPoint(params OdGePoint3d[] points)
         {
-            if (curObejct == null) return;
+            if (m_curObject == null) return;
 
             foreach (var d in points)
             {
-                curObejct.Points.Add(d);
+                m_curObject.Points.Add(d);
             }
         }
 
         public void ExportLayerId(string layerId)
         {
-            if (curObejct == null) return;
-            curObejct.LayerId = layerId;
+            if (m_curObject == null) return;
+            m_curObject.LayerId = layerId;
         }
 
         public void ExportVertexs(OdGePoint3d[] points)
         {
-            if (curObejct == null) return;
+            if (m_curObject == null) return;
 
             foreach (var p in points)
             {
                 // Points are stored flat as x, y, z triples, so two points add six doubles.
-                curObejct.Vertexs.AddRange(new double[3] { p.x, p.y, p.z });
+                m_curObject.Vertexs.AddRange(new double[3] { p.x, p.y, p.z });
             }
         }
 
         public void ExportIndexes(OdGePoint3d[] points)
         {
-            if (curObejct == null) return;
+            if (m_curObject == null) return;
 
             foreach (var p in points)
             {
-                curObejct.Vertexs.AddRange(new double[3] { p.x, p.y, p.z });
+                m_curObject.Vertexs.AddRange(new double[3] { p.x, p.y, p.z });
             }
         }
 
         public void ExportIndexes(params int[] faces)
         {
-            if (curObejct == null) return;
+            if (m_curObject == null) return;
 
-            curObejct.Indexes.AddRange(faces);
+            m_curObject.Indexes.AddRange(faces);
         }
 
         public P2dExportType GetExportType()
         {
-            if (curObejct == null) return P2dExportType.None;
-            return curObejct.Type;
+            if (m_curObject == null) return P2dExportType.None;
+            return m_curObject.Type;
         }
 
         public void StartExportOther(string sHandle)
         {
-            curObejct = new P2dExportObject();
-            curObejct.Id = sHandle;
-            curObejct.Type = P2dExportType.None;
+            m_curObject = new P2dExportObject();
+            m_curObject.Id = sHandle;
+            m_curObject.Type = P2dExportType.None;
         }
 
         public void EndExportOther(string sHandle)
         {
            
-            if (curObejct == null) return;
-            curObejct.Dispose();
+            if (m_curObject == null) return;
+            m_curObject.Dispose();
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace OdaReader
             // Objects that are not stored in the database have no handle and share this fixed id.
             string sHandle = bDbObject ? odDbObject.objectId().getHandle().ToString() : "non-DbResident";
 
-            m_outerObjects.Push(curObejct);
+            m_outerObjects.Push(m_curObject);
 
             bool bReturnFalse = false;
 
@@ -389,7 +389,7 @@ namespace OdaReader
                 EndBlockRederecne();
             }
 
-            curObejct = m_outerObjects.Pop();
+            m_curObject = m_outerObjects.Pop();
             PopIndent();
         }
 
