@@ -129,7 +129,7 @@ namespace OdaReader
             m_curObject.Dispose();
         }
 
-        private void EndBlockRederecne()
+        private void EndBlockReference()
         {
             m_curObject.Dispose();
         }
@@ -141,7 +141,7 @@ namespace OdaReader
             m_curObject.Type = P2dExportType.Block;
         }
 
-        private void StartExportBlockRederecne(string sHandle)
+        private void StartExportBlockReference(string sHandle)
         {
             m_curObject = new P2dExportObject();
             m_curObject.Id = sHandle;
@@ -352,7 +352,7 @@ namespace OdaReader
             {
                 OdDbBlockReference odDbBlockRef = odDbObject as OdDbBlockReference;
 
-                StartExportBlockRederecne(sHandle);
+                StartExportBlockReference(sHandle);
             }
             else if (odDbObject is OdDbBlockTableRecord)
             {
@@ -386,7 +386,7 @@ namespace OdaReader
             }
             else if (drawable is OdDbBlockReference)
             {
-                EndBlockRederecne();
+                EndBlockReference();
             }
 
             m_curObject = m_outerObjects.Pop();
