@@ -14,9 +14,9 @@ namespace OdaReader
     {
         private int m_indentLevel;
         private string m_rootPath;
-        private string m_packerPath;
-        private uint m_packerIndex;
-        private Packet2d m_packer;
+        private string m_packetPath;
+        private uint m_packetIndex;
+        private Packet2d m_packet;
         P2dExportObject m_curObject;
         // The objects of the drawables that enclose the current one, so that each is current again
         // once its nested drawables end.
@@ -26,13 +26,13 @@ namespace OdaReader
             m_rootPath = workPath;
             if (!Directory.Exists(m_rootPath)) Directory.CreateDirectory(m_rootPath);
 
-            m_packerPath = Path.Combine(workPath, "packet");
+            m_packetPath = Path.Combine(workPath, "packet");
             // Removes the whole packet folder from any earlier run so that its numbered files
             // cannot mix with the new ones.
-            if (Directory.Exists(m_packerPath)) Directory.Delete(m_packerPath, true);
+            if (Directory.Exists(m_packetPath)) Directory.Delete(m_packetPath, true);
 
-            Directory.CreateDirectory(m_packerPath);
-            m_packerIndex = 1;
+            Directory.CreateDirectory(m_packetPath);
+            m_packetIndex = 1;
 
             m_indentLevel = 0;
         }
@@ -43,7 +43,7 @@ namespace OdaReader
         /// </summary>
         public void ExportLayer(OdDbDatabase pDb)
         {
-            Packet2d packer2 = new Packet2d();
+            Packet2d layerPacket = new Packet2d();
 
             OdDbLayerTable pLayerTable = pDb.getLayerTableId().openObject() as OdDbLayerTable;
             // Create new layer table Iterator
@@ -62,17 +62,17 @@ namespace OdaReader
                     ColorIndex = pCurrentLayer.color().colorIndex(),
                     Name = pCurrentLayer.getName(),
                 };
-                packer2.Layers.Add(layerItem);
+                layerPacket.Layers.Add(layerItem);
 
                 pIter.step();
             }
 
-            // The layer file carries index 0 and the packet count. This class sets m_packerIndex
+            // The layer file carries index 0 and the packet count. This class sets m_packetIndex
             // to 1 and never changes it, so the count is 1.
-            packer2.Index = 0;
-            packer2.Count = m_packerIndex;
+            layerPacket.Index = 0;
+            layerPacket.Count = m_packetIndex;
 
-            string filePath = Path.Combine(m_packerPath, "geometry.p2d");
+            string filePath = Path.Combine(m_packetPath, "geometry.p2d");
 
             // File.OpenWrite does not truncate, so a longer old file would leave stale bytes after
             // the new message.
@@ -83,7 +83,7 @@ namespace OdaReader
 
             var OutFs = File.OpenWrite(filePath);
             var output = new Google.Protobuf.CodedOutputStream(OutFs);
-            packer2.WriteTo(output);
+            layerPacket.WriteTo(output);
             output.Flush();
             OutFs.Flush();
             OutFs.Close();
@@ -99,15 +99,15 @@ namespace OdaReader
         public void EndExportLine()
         {
             if (m_curObject == null) return;
-            if (m_packer == null) m_packer = new Packet2d();
+            if (m_packet == null) m_packet = new Packet2d();
 
             var line = m_curObject.ToLine();
 
-            m_packer.Lines.Add(line);
+            m_packet.Lines.Add(line);
             // A curve that received vertex data is stored a second time as a mesh.
             if(m_curObject.Vertexs.Count > 0)
             {
-                m_packer.Meshs.Add(m_curObject.ToMesh());
+                m_packet.Meshs.Add(m_curObject.ToMesh());
             }
             m_curObject.Dispose();
         }
@@ -122,10 +122,10 @@ namespace OdaReader
         public void EndExportMesh()
         {
             if (m_curObject == null) return;
-            if (m_packer == null) m_packer = new Packet2d();
+            if (m_packet == null) m_packet = new Packet2d();
 
             var mesh = m_curObject.ToMesh();
-            m_packer.Meshs.Add(mesh);
+            m_packet.Meshs.Add(mesh);
             m_curObject.Dispose();
         }
 
@@ -157,14 +157,14 @@ namespace OdaReader
 
             // A block is only stored once a line or mesh has created the packet; before that, it
             // is dropped.
-            if (m_packer == null)
+            if (m_packet == null)
             {
                 return;
             }
 
             var block = m_curObject.ToBlock();
 
-            m_packer.BlockTable.Add(block);
+            m_packet.BlockTable.Add(block);
             m_curObject.Dispose();
             // Clearing the current object makes the Export* setters ignore later calls, and
             // GetExportType returns None until the next Start call or until EndDraw makes the
@@ -174,11 +174,11 @@ namespace OdaReader
 
         public void EndExport()
         {
-            if (m_packer == null) return;
+            if (m_packet == null) return;
 
             // The packet index also picks the file name, so packet 1 goes to geometry_1.p2d.
-            m_packer.Index = m_packerIndex;
-            writeToFile(m_packer, Path.Combine(m_packerPath, string.Format("geometry_{0}.p2d", m_packerIndex)));
+            m_packet.Index = m_packetIndex;
+            writeToFile(m_packet, Path.Combine(m_packetPath, string.Format("geometry_{0}.p2d", m_packetIndex)));
         }
 
         public void PushIndent()
