@@ -11,7 +11,7 @@ namespace OdaReader
     /// </summary>
     internal class OdGiConveyorGeometryDumper : OdGiGeometrySimplifier
     {
-        private IP2dExport m_pDumper;
+        private IP2dExport m_export;
         private Simplification m_dumpLevel;
         public enum Simplification
         {
@@ -21,10 +21,10 @@ namespace OdaReader
         /// <summary>
         /// Default constructor
         /// </summary>
-        /// <param name="d">Dumper for consumption</param>
-        public OdGiConveyorGeometryDumper(IP2dExport d)
+        /// <param name="export">Exporter that receives the geometry</param>
+        public OdGiConveyorGeometryDumper(IP2dExport export)
         {
-            m_pDumper = d;
+            m_export = export;
             // Starts in Maximal mode, so curves and text reach the exporter unless DumpLevel is
             // changed.
             m_dumpLevel = Simplification.Maximal_Simplification;
@@ -56,13 +56,13 @@ namespace OdaReader
         {
             // Polylines are skipped while the exporter reports Mesh, so a mesh export gets only
             // polygon vertices and shell indexes.
-            if (m_pDumper.GetExportType() != P2dExportType.Mesh)
-                m_pDumper.ExportPoint(vertexList);
+            if (m_export.GetExportType() != P2dExportType.Mesh)
+                m_export.ExportPoint(vertexList);
         }
         public override void polygonOut(OdGePoint3d[] vertexList, OdGeVector3d pNormal)
         {
             // Polygons are exported whatever the DumpLevel or export type.
-            m_pDumper.ExportVertexs(vertexList);
+            m_export.ExportVertexs(vertexList);
         }
         public override void polylineProc(OdGePoint3d[] vertexList,
                                          OdGeVector3d pNormal, OdGeVector3d pExtrusion, IntPtr baseSubEntMarker)
@@ -121,7 +121,7 @@ namespace OdaReader
         {
             // The face list is exported before the base call, so it comes ahead of anything the
             // base simplifier emits for this shell.
-            m_pDumper.ExportIndexes(shell.Faces);
+            m_export.ExportIndexes(shell.Faces);
 
             base.shellProc(shell);
         }
