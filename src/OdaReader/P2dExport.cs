@@ -47,20 +47,19 @@ namespace OdaReader
 
             OdDbLayerTable pLayerTable = pDb.getLayerTableId().openObject() as OdDbLayerTable;
             // Create new layer table Iterator
-            OdDbSymbolTableIterator pIter = ((OdDbSymbolTable)pLayerTable).newIterator();
+            OdDbSymbolTableIterator pIter = pLayerTable.newIterator();
             // Start the creation of the new layerTable iterator and iterate over all layers
             // inside the layer table
             pIter.start();
             while (!pIter.done())
             {
                 OdDbLayerTableRecord pLayerTableRecord = (OdDbLayerTableRecord)pIter.getRecordId().safeOpenObject();
-                OdDbLayerTableRecord pCurrentLayer = (OdDbLayerTableRecord)pLayerTableRecord;
                 var layerItem = new Layer()
                 {
                     Id = pLayerTableRecord.objectId().getHandle().ascii(),
-                    Color = pCurrentLayer.color().color(),
-                    ColorIndex = pCurrentLayer.color().colorIndex(),
-                    Name = pCurrentLayer.getName(),
+                    Color = pLayerTableRecord.color().color(),
+                    ColorIndex = pLayerTableRecord.color().colorIndex(),
+                    Name = pLayerTableRecord.getName(),
                 };
                 layerPacket.Layers.Add(layerItem);
 
@@ -303,8 +302,6 @@ namespace OdaReader
         {
             OdDbObject odDbObject = drawable as OdDbObject;
 
-            string sTypeName = drawable.isA().name();
-
             bool bDbObject = false;
 
             if (odDbObject != null)
@@ -350,14 +347,10 @@ namespace OdaReader
 
             else if (odDbObject is OdDbBlockReference)
             {
-                OdDbBlockReference odDbBlockRef = odDbObject as OdDbBlockReference;
-
                 StartExportBlockReference(sHandle);
             }
             else if (odDbObject is OdDbBlockTableRecord)
             {
-                OdDbBlockTableRecord blockTableRecord = odDbObject as OdDbBlockTableRecord;
-
                 StartExportBlock(sHandle);
             }
             else if (!(odDbObject is OdDbDimension))

@@ -60,7 +60,6 @@ namespace OdaReader
         public void Read(string filePath)
         {
             m_pDb = hostApp.readFile(filePath);
-            var line = OdDbLine.createObject();
         }
 
         // Set database from outside
@@ -116,7 +115,6 @@ namespace OdaReader
                 //regenerate and update device
                 layoutHelper.update();
 
-                OdDbBlockTableRecord activeEntity = m_pDb.getModelSpaceId().openObject() as OdDbBlockTableRecord;
                 export.ExportLayer(m_pDb);
                 // end transaction for DB-resident objects
                 mMan.StopTransaction(trans);
