@@ -53,27 +53,8 @@ namespace Teigha.Core
         }
     }
 
-    public class OdRxClass
-    {
-        private string m_name;
-
-        public OdRxClass(string name)
-        {
-            m_name = name;
-        }
-
-        public string name()
-        {
-            return m_name;
-        }
-    }
-
     public class OdRxObject
     {
-        public OdRxClass isA()
-        {
-            return new OdRxClass(GetType().Name);
-        }
     }
 
     public class OdGeVector3d

@@ -311,11 +311,6 @@ namespace Teigha.TD
         internal OdGePoint3d m_start = new OdGePoint3d(0, 0, 0);
         internal OdGePoint3d m_end = new OdGePoint3d(0, 0, 0);
 
-        public static OdDbLine createObject()
-        {
-            return new OdDbLine();
-        }
-
         public override void worldDraw(OdGiWorldDraw wd)
         {
             wd.geometry().polylineProc([m_start, m_end], OdGeVector3d.kZAxis, null, IntPtr.Zero);
